@@ -1,0 +1,7 @@
+namespace Caching.EFCore.Models;
+
+public class Employee
+{
+    public int EmployeeId { get; set; }
+    public string EmployeeName { get; set; } = "";
+}
