@@ -15,7 +15,7 @@ public class ApiTests
         var name = Guid.NewGuid().ToString();
         using var scope = Factory.Services.CreateScope();
         var db = scope.ServiceProvider.GetRequiredService<EmployeeDatabaseContext>();
-        for (var i = 0; i < count; i++) db.Employees.Add(new Employee { EmployeeName = count == 1 ? name : name + i });
+        for (var i = 0; i < count; i++) db.Employees.Add(new Employee { EmployeeName = name });
         db.SaveChanges();
         return name;
     }
