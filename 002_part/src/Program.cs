@@ -53,14 +53,14 @@ internal class Program
 
         // Each distinct employeeName is a separate output-cache entry; on a miss the lookup still
         // goes through the SQL Server distributed cache.
-        app.MapGet("/GetEmployeeByName/{employeeName}", [OutputCache] async (IDistributedService redisDistributedCache,
+        app.MapGet("/GetEmployeeByName/{employeeName}", [OutputCache] async (IDistributedService distributedService,
                                                                               ILogger<Program> logger, string employeeName) => {
             var message = $"Retrieving data for employee " +
                           $"{employeeName}";
 
             logger.LogInformation(message);
 
-            var employee = await redisDistributedCache.RetrieveEmployeeByNameAsync(employeeName);
+            var employee = await distributedService.RetrieveEmployeeByNameAsync(employeeName);
 
             return Results.Ok(employee);
         }).WithName("GetEmployeeByName")

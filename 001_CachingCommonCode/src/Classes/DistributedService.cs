@@ -18,14 +18,14 @@ namespace Caching.CommonCode.Classes;
 /// </summary>
 public class DistributedService : IDistributedService
 {
-    private readonly IDistributedCache _redisDistributedCache;
+    private readonly IDistributedCache _distributedCache;
     private readonly ILogger<DistributedService> _logger;
     private readonly EmployeeDatabaseContext _dbContext;
 
-    public DistributedService(IDistributedCache redisDistributedCache, ILogger<DistributedService> logger, EmployeeDatabaseContext dbContext)
+    public DistributedService(IDistributedCache distributedCache, ILogger<DistributedService> logger, EmployeeDatabaseContext dbContext)
     {
         _logger = logger;
-        _redisDistributedCache = redisDistributedCache;
+        _distributedCache = distributedCache;
         _dbContext = dbContext;
     }
     public async Task<Employee> RetrieveEmployeeByNameAsync(string employeeName, CancellationToken cancellationToken = default)
@@ -39,7 +39,7 @@ public class DistributedService : IDistributedService
             AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(3),
             SlidingExpiration = TimeSpan.FromMinutes(1)
         };
-        var cachedJsonEmployee = await _redisDistributedCache.GetStringAsync(key,cancellationToken);
+        var cachedJsonEmployee = await _distributedCache.GetStringAsync(key,cancellationToken);
         
         
         Employee? employee;
@@ -52,7 +52,7 @@ public class DistributedService : IDistributedService
             if (employee==null) return employee;
             
 
-            await _redisDistributedCache.SetStringAsync(key, JsonConvert.SerializeObject(employee), cacheOptions,cancellationToken);
+            await _distributedCache.SetStringAsync(key, JsonConvert.SerializeObject(employee), cacheOptions,cancellationToken);
         }
         else
         {
