@@ -55,10 +55,7 @@ internal class Program
         // goes through the SQL Server distributed cache.
         app.MapGet("/GetEmployeeByName/{employeeName}", [OutputCache] async (IDistributedService distributedService,
                                                                               ILogger<Program> logger, string employeeName) => {
-            var message = $"Retrieving data for employee " +
-                          $"{employeeName}";
-
-            logger.LogInformation(message);
+            logger.LogInformation($"Retrieving data for employee {employeeName}");
 
             var employee = await distributedService.RetrieveEmployeeByNameAsync(employeeName);
 
