@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Installs and starts PostgreSQL where needed, sets the password that 002_part/appsettings.json names,
+# Installs and starts PostgreSQL where needed, sets the password that Caching.ResponseAPI_2/appsettings.json names,
 # creates the database employees where it is missing and applies the schema.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -7,4 +7,4 @@ command -v pg_ctlcluster >/dev/null || { apt-get update && DEBIAN_FRONTEND=nonin
 service postgresql start
 su postgres -c "psql -qc \"ALTER USER postgres PASSWORD 'postgres'\""
 su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname = 'employees'\"" | grep -q 1 || su postgres -c "createdb employees"
-su postgres -c "psql -q -v ON_ERROR_STOP=1 -d employees" < 001_CachingCommonCode/schema.sql
+su postgres -c "psql -q -v ON_ERROR_STOP=1 -d employees" < Caching.CommonCode/schema.sql
